@@ -1,0 +1,54 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Draws a line from the gun along its up axis for up to distance units, cut short at the first
+/// raycast hit.
+/// </summary>
+[RequireComponent(typeof(LineRenderer))]
+/// <summary>
+/// Determines the laser sight in the gun for the player, when it's drawn.
+/// </summary>
+public class LaserSight : MonoBehaviour
+{
+    private LineRenderer line;
+    /// <summary>
+    /// Distance of how long the player's laser sight goes on for
+    /// </summary>
+    public float distance = 2.5f;
+
+
+    void Awake()
+    {
+        line = GetComponent<LineRenderer>();
+    }
+
+
+    /// <summary>
+    /// Draw the laser sight in the gun, with a simulated raycast
+    /// </summary>
+    void Update()
+    {
+        //update the starting position of the laser with the position of the gun
+        Vector3 start = transform.position;
+        // Both ends of the line are kept at z -5 so it stays on one depth plane.
+        start.z = -5;
+        line.SetPosition(0, start);
+
+        //simulate a raycast in the identical way the bullets are fired
+        RaycastHit2D hit = Physics2D.Raycast(transform.position, transform.up, distance);
+
+        //if it collides with something, set the end position of the laser sight to where it hit
+        if (hit)
+        {
+            line.SetPosition(1, new Vector3(hit.point.x, hit.point.y, -5));
+        }
+        //if not, then extend it to the predetermined distance
+        else
+        {
+            Vector3 end = transform.position + transform.up * distance;
+            end.z = -5;
+            line.SetPosition(1, end);
+        }
+    }
+}

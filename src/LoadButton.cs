@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class LoadButton : MonoBehaviour
+{
+	/// <summary>
+	/// Saves the current level as "tmp" before switching scenes, so the load scene can work from
+	/// it.
+	/// </summary>
+	public void Load()
+	{
+		string file = "tmp";
+
+		EditorIO saver = Camera.main.GetComponentInChildren<EditorIO>();
+		LevelIO.tmpFileName = file;
+		saver.Save();
+		
+		SceneManager.LoadScene("EditorLevelLoad");
+	}
+}
