@@ -4,7 +4,7 @@ public class Deflector : Shield {
 
 	public override void Damage (DamageInfo damage) {
 		if (Protected(damage)) {
-			if (damage.type == DamageType.Bullet) {
+			if (damage.type == DamageInfo.Type.Ranged) {
 				Bullet b = Instantiate(bulletPrefab,transform.position,transform.rotation);			
 				// Sends a new bullet back along the incoming direction. The -90 aligns the
 				// bullet's up axis with its travel.

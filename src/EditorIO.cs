@@ -71,8 +71,7 @@ public class EditorIO : LevelIO
             {
                 for (int z = 0; z < tiles.GetLength(1); z++)
                 {
-                    // A tile with no shown texture is still written, but with default position,
-                    // name and floor values.
+                    // Only tiles that show a texture are written.
                     if (tiles[x, z] != null)
                     {
                         XML.Tile tile = new XML.Tile();
@@ -82,8 +81,8 @@ public class EditorIO : LevelIO
                             tile.Positon = new Vector2i(x, z);
                             tile.name = tex.name;
                             tile.floor = tiles[x, z].IsFloor;
+                            tilesList.Add(tile);
                         }
-                        tilesList.Add(tile);
                     }
                 }
             }
@@ -271,7 +270,7 @@ public class EditorIO : LevelIO
 
             lvl.Objects[type].Add(obj);
 
-            if (name == "Player")
+            if (item.name == "Player")
             {
                 Camera.main.transform.position = new Vector3(obj.transform.position.x,
                                                              obj.transform.position.y,

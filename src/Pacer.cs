@@ -58,7 +58,7 @@ public class Pacer : Enemy {
 
 		// For an exact reversal the cross product gives no side, so TurnRight decides it.
 		float dir = (angle > 179.95f && TurnRight == false) ? 1 : -1;
-		if (cross.z < 0) {
+		if (cross.z > 0) {
 			dir = -dir;
 		}
 		while (true) {
