@@ -50,8 +50,8 @@ public class LevelSelect : MonoBehaviour
 			}
 		}
 
-		// With no levels maxIdx stays -1, so only the "New Level" button (if enabled) is created.
-		int maxIdx = -1;
+		// With no levels maxIdx stays 0, so only the "New Level" button (if enabled) is created.
+		int maxIdx = 0;
 		foreach (KeyValuePair<int,string> pair in levels)
 		{
 			maxIdx = Mathf.Max(maxIdx, pair.Key);
