@@ -104,7 +104,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public bool CompareTag(string value) { return tag == value; }
 
         /// <summary>Calls the named message on each of the object's scripts, as physics contacts do.</summary>
         internal void Message(string method, object arg)
@@ -118,7 +117,6 @@ namespace UnityEngine
         {
             return Engine.objects.Where(o => o.Live && o.tag == tag && o.activeInHierarchy).ToArray();
         }
-        public static GameObject Find(string name) { return Engine.objects.FirstOrDefault(o => o.Live && o.name == name && o.activeInHierarchy); }
     }
 
     public class Component : Object
@@ -133,13 +131,11 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public bool CompareTag(string value) { return go.tag == value; }
     }
 
     public class Behaviour : Component
     {
         public bool enabled = true;
-        public bool isActiveAndEnabled { get { return enabled && go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -154,8 +150,6 @@ namespace UnityEngine
             c.Run();
             return c;
         }
-
-        public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == (Object)this)) c.done = true; }
     }
 
     public class Transform : Component, IEnumerable

@@ -142,7 +142,6 @@ public class BoxCollider2D : Collider2D
 public class Rigidbody2D : Component
 {
     public Vector2 velocity;
-    public float angularVelocity; // kept for scripts; the stand-in does not turn bodies
     internal bool movePending;
     internal Vector2 moveTarget;
 
@@ -162,7 +161,6 @@ public struct RaycastHit2D
     public Collider2D collider;
     public Vector2 point;
     public float distance;
-    public Transform transform => collider != null ? collider.transform : null;
     public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 }
 

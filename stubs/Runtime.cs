@@ -96,7 +96,6 @@ namespace UnityEngine
         public Color startColor = Color.white, endColor = Color.white;
         Vector3[] points = new Vector3[2];
 
-        public int positionCount { get { return points.Length; } set { Array.Resize(ref points, value); } }
         public void SetPosition(int index, Vector3 position) { points[index] = position; }
         public Vector3 GetPosition(int index) { return points[index]; }
     }
@@ -133,7 +132,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public Rect rect = new Rect(0, 0, 1, 1);
-        public bool orthographic = true;
         public float orthographicSize = 5f;
         public Color backgroundColor = Color.black;
 
