@@ -312,20 +312,13 @@ namespace UnityEngine
 
         public static void Build(Action build)
         {
-            bool outer = !building;
             building = true;
             try { build(); }
-            finally
-            {
-                if (outer)
-                {
-                    building = false;
-                    List<MonoBehaviour> list = pendingAwake.ToList();
-                    pendingAwake.Clear();
-                    foreach (MonoBehaviour mb in list)
-                        if (!mb.destroyed && mb.gameObject.Live && mb.gameObject.activeInHierarchy) Awake(mb);
-                }
-            }
+            finally { building = false; }
+            List<MonoBehaviour> list = pendingAwake.ToList();
+            pendingAwake.Clear();
+            foreach (MonoBehaviour mb in list)
+                if (!mb.destroyed && mb.gameObject.Live && mb.gameObject.activeInHierarchy) Awake(mb);
         }
 
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
