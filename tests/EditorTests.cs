@@ -20,6 +20,8 @@ public class EditorTests : HostTest
     /// <summary>Tiles x0..x1 of row y by their texture's first letter, '.' for none.</summary>
     static string Row(int y, int x0, int x1) => string.Concat(Enumerable.Range(x0, x1 - x0 + 1).Select(x => T(x, y)?[0] ?? '.'));
 
+    static IList Actions => (IList)typeof(ActionQueue).GetField("actions", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
     static string Active(params string[] names) => string.Join(" ", names.Where(n => Find(n).activeSelf));
 
     static void Near(GameObject o, float x, float y) => Assert.True(((Vector2)o.transform.position - new Vector2(x, y)).magnitude < 1e-3f, o.transform.position.ToString());
@@ -110,8 +112,7 @@ public class EditorTests : HostTest
         Run("click RoomTool ToggleRoomMode false", "click RoomTool ToggleEraseMode true", "click FloorBrush Push");
         DragT(1, 1, 2, 1);
         Assert.Equal("...w.", Row(1, 0, 4));
-        IList actions = (IList)typeof(ActionQueue).GetField("actions", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        Assert.Equal(5, actions.Count);
+        Assert.Equal(5, Actions.Count);
     }
 
     [Fact]
@@ -264,11 +265,14 @@ public class EditorTests : HostTest
     {
         WriteLevel("level2", new[] { Tile(4, 4, "stone") }, Group("Entities", ("Pacer", 2, 3, 0)));
         Load("Editor");
+        DragT(1, 1, 2, 1);
         Run("click Panels OnLevelButton", "click FloorChanger NewFloor", "click FloorChanger Next", "click Load Load");
         Assert.True(File.Exists(dir + "tmp.pcht"));
         Run("frames 2");
         Assert.Equal("EditorLevelLoad", Scene);
+        Assert.Single(Actions);
         Run("click LevelButton(Clone)#2 Load", "frames 2");
+        Assert.Empty(Actions);
         Assert.Equal("Editor", Scene);
         Assert.Equal(0, Lvl.CurrFloor);
         Assert.Equal("stone", T(4, 4));
