@@ -328,15 +328,15 @@ namespace UnityEngine
             Time.frameCount++;
             Time.time += Time.fixedDeltaTime;
             Input.BeginFrame();
-            foreach (MonoBehaviour mb in Behaviours())
+            foreach (MonoBehaviour mb in Active<MonoBehaviour>())
                 if (!mb.started && mb.enabled && mb.awoken && !mb.destroyed && mb.gameObject.activeInHierarchy)
                 {
                     mb.started = true;
                     Invoke(mb, "Start", null);
                 }
-            foreach (MonoBehaviour mb in Behaviours()) Send(mb, "FixedUpdate");
+            foreach (MonoBehaviour mb in Active<MonoBehaviour>()) Send(mb, "FixedUpdate");
             Physics2D.Step(Time.fixedDeltaTime);
-            foreach (MonoBehaviour mb in Behaviours()) Send(mb, "Update");
+            foreach (MonoBehaviour mb in Active<MonoBehaviour>()) Send(mb, "Update");
             Resume(false);
             Resume(true);
             foreach ((Object obj, float time) d in destroyQueue.ToList())
@@ -359,12 +359,6 @@ namespace UnityEngine
             destroyQueue.Clear();
             coroutines.Clear();
             Physics2D.Reset();
-        }
-
-        static List<MonoBehaviour> Behaviours()
-        {
-            return objects.Where(o => o.Live && o.activeInHierarchy)
-                .SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
         }
 
         static void Send(MonoBehaviour mb, string method)

@@ -243,7 +243,7 @@ public static class Physics2D
     internal static void Step(float dt)
     {
         // 1. Move bodies.
-        foreach (Rigidbody2D rb in new List<Rigidbody2D>(Engine.Active<Rigidbody2D>()))
+        foreach (Rigidbody2D rb in Engine.Active<Rigidbody2D>())
         {
             Transform t = rb.transform;
             Vector3 p = t.position;

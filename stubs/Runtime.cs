@@ -138,7 +138,7 @@ namespace UnityEngine
         /// <summary>The enabled camera tagged "MainCamera".</summary>
         public static Camera main
         {
-            get { return Engine.Active<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera"); }
+            get { return GameObject.FindGameObjectsWithTag("MainCamera").Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled); }
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 screen)
