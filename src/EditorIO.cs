@@ -96,9 +96,7 @@ public class EditorIO : LevelIO
             {
                 XML.ObjectKeyPair pair = new XML.ObjectKeyPair();
                 pair.name = entry.Key;
-                // The array is sized to the full list, so a destroyed (null) object leaves a null
-                // slot in the saved array.
-                pair.objects = new XML.Object[entry.Value.Count];
+                List<XML.Object> objects = new List<XML.Object>();
 
                 for (int j = 0; j < entry.Value.Count; j++)
                 {
@@ -121,8 +119,9 @@ public class EditorIO : LevelIO
                     o.type = editorObj.subtype;
                     o.id = editorObj.id;
 
-                    pair.objects[j] = o;
+                    objects.Add(o);
                 }
+                pair.objects = objects.ToArray();
 
                 pairs.Add(pair);
             }

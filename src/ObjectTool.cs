@@ -41,10 +41,7 @@ public class ObjectTool : EditorTool
 
 		if (Input.GetKeyDown(KeyCode.Delete) || Input.GetKeyDown(KeyCode.Backspace))
 			Delete();
-
-		// Move is checked after Delete, so if the mouse is held when an object is deleted, the
-		// null selection throws.
-		if (Input.GetMouseButton(0))
+		else if (Input.GetMouseButton(0))
 			Move();
 		else if (Input.GetKey(KeyCode.R))
 			Rotate();

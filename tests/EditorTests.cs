@@ -144,6 +144,14 @@ public class EditorTests : HostTest
         Run("key Delete", "frames 1");
         Assert.Single(list);
         Assert.False(p);
+        TextWriter output = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        MouseAt(6, 6);
+        Run("press 0", "frames 1", "key Delete", "frames 1", "release 0");
+        Console.SetOut(output);
+        Assert.Empty(list);
+        Assert.Empty(log.ToString());
     }
 
     [Fact]
@@ -339,5 +347,26 @@ public class EditorTests : HostTest
         Assert.False(Lvl.floors[1].tiles[2, 2].IsFloor);
         Assert.Equal("Door:Door", Groups(1));
         Near(Camera.main.gameObject, 3, 4);
+    }
+
+    [Fact]
+    public void AnObjectDestroyedWhileInItsGroupIsNotSavedAndTheRestOfTheGroupReopens()
+    {
+        Load("Editor");
+        Run("click Panels OnEntityButton");
+        int x = 2;
+        foreach (string e in new[] { "Player", "Pacer", "Patroller" })
+        {
+            Run("click " + e + "Button Push");
+            Click(x++, 2);
+        }
+        Run("click DoorButton Push");
+        Click(3, 2);
+        Run("key Delete", "frames 1");
+        LevelIO.fileName = "lv";
+        Find("IO").GetComponent<EditorIO>().Save();
+        Assert.DoesNotContain("nil", File.ReadAllText(dir + "lv.pcht"));
+        Load("Editor");
+        Assert.Equal("Player Patroller", string.Join(" ", Lvl.Objects["Entities"].Select(o => o.name)));
     }
 }
