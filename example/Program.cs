@@ -13,6 +13,7 @@ public static class Program
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         Scenes.Load(args.Length > 0 ? args[0] : "MainMenu");
+        Engine.Frame();
         string line;
         while ((line = Console.ReadLine()) != null)
         {

@@ -136,7 +136,7 @@ public static class Scenes
         foreach (GameObject look in looks) look.transform.SetParent(holder, false);
         Transform barrel = Make("BarrelEnd", gun.transform).transform;
         barrel.localPosition = new Vector3(0, 0.3f, 0);
-        GameObject laser = Make("LaserSight", gun.transform);
+        GameObject laser = Make("LaserSight", holder);
         Add<LineRenderer>(laser);
         Add<LaserSight>(laser);
         Add<Gun>(gun, g =>
@@ -209,6 +209,7 @@ public static class Scenes
     static GameObject Decor(string name)
     {
         GameObject go = Visual(name);
+        go.transform.localScale = new Vector3(0.5f, 0.5f, 1);
         Add<BoxCollider2D>(go);
         Add<SFPolygon>(Make("Shadow", go.transform));
         return go;

@@ -127,13 +127,16 @@ public class PlayTests : HostTest
         Transform t = g.transform;
         Rigidbody2D rb = g.GetComponent<Rigidbody2D>();
         LineRenderer laser = g.GetComponentInChildren<LineRenderer>();
-        Assert.Equal(new Vector3(t.position.x, 4, -5), laser.GetPosition(1));
+        Vector3 Aim() => laser.GetPosition(1) - laser.GetPosition(0);
+        Assert.Equal(4, laser.GetPosition(1).y, 3);
+        Assert.Equal(0, Vector3.Angle(Aim(), g.holder.up), 1);
         float a = g.holder.eulerAngles.z;
         Run("frames 1");
         Assert.Equal(2.5f, (a - g.holder.eulerAngles.z + 360) % 360, 3);
         Until(() => t.position.x > 5);
         Assert.Equal(8, rb.velocity.magnitude, 3);
-        Assert.Equal(new Vector3(t.position.x, 4.5f, -5), laser.GetPosition(1));
+        Assert.Equal(6, laser.GetPosition(1).x, 3);
+        Assert.Equal(0, Vector3.Angle(Aim(), g.holder.up), 1);
         Until(() => t.position.x > 7);
         Assert.True(rb.velocity.magnitude < 7.9f);
         Until(() => t.position.x > 11);
