@@ -159,7 +159,7 @@ public class EditorIO : LevelIO
         }
 
         XmlSerializer serializer = new XmlSerializer(typeof(XML.Level));
-        FileStream fileStream = new FileStream(filePath, FileMode.Open);
+        using FileStream fileStream = new FileStream(filePath, FileMode.Open);
         XML.Level level = serializer.Deserialize(fileStream) as XML.Level;
 
         lvl.size.x = level.width;

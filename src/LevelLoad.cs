@@ -50,7 +50,7 @@ public class LevelLoad : LevelIO
     public void Load() {
         string filePath = (tmpFileName.Length > 0) ? (levelFilePath + tmpFileName + fileExt) : (levelFilePath + fileName + fileExt);
         XmlSerializer serializer = new XmlSerializer(typeof(XML.Level));
-        FileStream fileStream = new FileStream(filePath, FileMode.Open);
+        using FileStream fileStream = new FileStream(filePath, FileMode.Open);
         level = serializer.Deserialize(fileStream) as XML.Level;
         fileStream.Close();
 

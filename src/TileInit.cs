@@ -43,9 +43,8 @@ public class TileInit : MonoBehaviour {
 		Renderer r = GetComponent<Renderer>();
 		Vector2 s = new Vector2(tiling.x, tiling.y);
 
-		// materials returns a copy of the array, so this assignment does not replace the material
-		// on the renderer.
-		r.materials[0] = mat;
+		// materials returns a copy of the array, so the material is set through sharedMaterial.
+		r.sharedMaterial = mat;
 		r.materials[0].SetTextureScale("_MainTex", s);
 		r.materials[0].SetTexture("_MainTex", Texture);
         

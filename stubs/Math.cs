@@ -191,6 +191,7 @@ public static class Mathf
     public static float Min(params float[] v) => v.Length == 0 ? 0f : v.Min();
     public static float Max(params float[] v) => v.Length == 0 ? 0f : v.Max();
     public static float Round(float f) => MathF.Round(f);
+    public static float Ceil(float f) => MathF.Ceiling(f);
     public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
     public static float Clamp01(float v) => Clamp(v, 0f, 1f);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);

@@ -52,6 +52,7 @@ public class MenuTests : HostTest
         Load("EditorLevelSave");
         Assert.Equal(new[] { "Level 1", "New Level", "Level 3", "New Level" }, Names());
         Assert.Equal(4, Buttons()[3].id);
+        Assert.Equal(900, Find("Content").GetComponent<RectTransform>().sizeDelta.y);
     }
 
     [Fact]

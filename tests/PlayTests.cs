@@ -80,6 +80,7 @@ public class PlayTests : HostTest
             Vector3 p = o.transform.position, s = o.transform.localScale;
             Vector2 t = m.GetTextureScale("_MainTex");
             Assert.Equal(floor, o.transform.parent);
+            Assert.Equal(o.name, m.name + "(Clone)");
             Assert.Equal(new Vector3(t.x / 2, t.y / 2, 0), s);
             return FormattableString.Invariant($"{m.mainTexture.name} {p.x},{p.y} {t.x}x{t.y}");
         }
