@@ -220,9 +220,9 @@ public class Gun : MonoBehaviour
                 // Then this enemy is closer to the aim direction
                 if (angle < minAngle)
                 {
-                    // A target counts as visible if the ray hits nothing or its first hit is the
-                    // target itself.
-                    RaycastHit2D hit = Physics2D.Raycast(transform.position, diffPos, diffPos.magnitude);
+                    // A target counts as visible if the ray hits nothing or its first hit past the
+                    // gun's own colliders, which the ray starts in, is the target itself.
+                    RaycastHit2D hit = Physics2D.RaycastAll(transform.position, diffPos, diffPos.magnitude).FirstOrDefault(h => h.collider.gameObject != gameObject);
                     // If nothing was hit, or the hit object
                     // is the enemy, then the enemy is in clear sight
                     if (!hit || hit.collider.gameObject == c)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 
 
 /// <summary>
@@ -35,8 +36,8 @@ public class LaserSight : MonoBehaviour
         start.z = -5;
         line.SetPosition(0, start);
 
-        //simulate a raycast in the identical way the bullets are fired
-        RaycastHit2D hit = Physics2D.Raycast(transform.position, transform.up, distance);
+        //simulate a raycast in the identical way the bullets are fired, past the gun's own colliders
+        RaycastHit2D hit = Physics2D.RaycastAll(transform.position, transform.up, distance).FirstOrDefault(h => h.collider.attachedRigidbody != GetComponentInParent<Rigidbody2D>());
 
         //if it collides with something, set the end position of the laser sight to where it hit
         if (hit)

@@ -2,6 +2,7 @@
 // Colliders are circles and oriented boxes; bodies move by velocity with no collision response.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine;
@@ -26,11 +27,11 @@ internal struct Shape2D
         return Math.Abs(lx) <= hx && Math.Abs(ly) <= hy;
     }
 
-    // Distance along unit direction (dx, dy) at which the ray enters; +inf when it misses
-    // or starts inside (a ray passes out of the shape it starts in).
+    // Distance along unit direction (dx, dy) at which the ray enters; +inf when it misses, 0 when
+    // it starts inside (as Unity's default, queries start in colliders).
     public float RayEntry(float ox, float oy, float dx, float dy)
     {
-        if (Contains(ox, oy)) return Inf;
+        if (Contains(ox, oy)) return 0;
         if (!box)
         {
             float mx = ox - cx, my = oy - cy;
@@ -205,31 +206,35 @@ public static class Physics2D
     public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity) =>
         Raycast(origin, direction, distance, -1);
 
-    public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
+    public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) =>
+        Hits(origin, direction, distance, layerMask).FirstOrDefault();
+
+    public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity) =>
+        Hits(origin, direction, distance, -1).ToArray();
+
+    // Every hit, nearest first.
+    static IEnumerable<RaycastHit2D> Hits(Vector2 origin, Vector2 direction, float distance, int layerMask)
     {
-        RaycastHit2D hit = default;
+        var hits = new List<(float key, RaycastHit2D hit)>();
         float len = (float)Math.Sqrt(direction.x * direction.x + direction.y * direction.y);
-        float best = float.PositiveInfinity;
         foreach (Collider2D c in Colliders())
         {
             if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
             Shape2D s = c.GetShape();
             if (len < 1e-9f)
             {
-                // Zero direction (a ray along z): the collider holding the origin, nearest centre first.
+                // Zero direction (a ray along z): the colliders holding the origin, nearest centre first.
                 if (!s.Contains(origin.x, origin.y)) continue;
-                float dx = s.cx - origin.x, dy = s.cy - origin.y, d2 = dx * dx + dy * dy;
-                if (d2 < best) { best = d2; hit.collider = c; hit.point = origin; hit.distance = 0; }
+                float dx = s.cx - origin.x, dy = s.cy - origin.y;
+                hits.Add((dx * dx + dy * dy, new RaycastHit2D { collider = c, point = origin }));
                 continue;
             }
             float t = s.RayEntry(origin.x, origin.y, direction.x / len, direction.y / len);
-            if (t <= distance && t < best)
-            {
-                best = t; hit.collider = c; hit.distance = t;
-                hit.point = new Vector2(origin.x + direction.x / len * t, origin.y + direction.y / len * t);
-            }
+            if (t <= distance)
+                hits.Add((t, new RaycastHit2D { collider = c, distance = t,
+                    point = new Vector2(origin.x + direction.x / len * t, origin.y + direction.y / len * t) }));
         }
-        return hit;
+        return hits.OrderBy(h => h.key).Select(h => h.hit);
     }
 
     // Enabled colliders on active live objects, as a snapshot.

@@ -129,6 +129,7 @@ public class PlayTests : HostTest
         Rigidbody2D rb = g.GetComponent<Rigidbody2D>();
         LineRenderer laser = g.GetComponentInChildren<LineRenderer>();
         Vector3 Aim() => laser.GetPosition(1) - laser.GetPosition(0);
+        Run("frames 2"); // out of the thrower, which the laser would stop at
         Assert.Equal(4, laser.GetPosition(1).y, 3);
         Assert.Equal(0, Vector3.Angle(Aim(), g.holder.up), 1);
         float a = g.holder.eulerAngles.z;
