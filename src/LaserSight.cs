@@ -4,7 +4,7 @@ using System.Linq;
 
 /// <summary>
 /// Draws a line from the gun along its up axis for up to distance units, cut short at the first
-/// raycast hit.
+/// raycast hit past the gun itself.
 /// </summary>
 [RequireComponent(typeof(LineRenderer))]
 /// <summary>
