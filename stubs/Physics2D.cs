@@ -103,10 +103,6 @@ public class Collider2D : Behaviour
         Vector3 c = transform.TransformPoint(new Vector3(offset.x, offset.y, 0));
         return new Shape2D { cx = c.x, cy = c.y };
     }
-
-    internal bool Contains(Vector2 p) => GetShape().Contains(p.x, p.y);
-    internal float RayEntry(Vector2 origin, Vector2 unitDir) => GetShape().RayEntry(origin.x, origin.y, unitDir.x, unitDir.y);
-    internal bool Overlaps(Collider2D other) => Shape2D.Overlap(GetShape(), other.GetShape());
 }
 
 public class CircleCollider2D : Collider2D
