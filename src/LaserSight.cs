@@ -13,6 +13,8 @@ using System.Linq;
 public class LaserSight : MonoBehaviour
 {
     private LineRenderer line;
+    // The gun's body, whose colliders the ray starts in
+    private Rigidbody2D gunBody;
     /// <summary>
     /// Distance of how long the player's laser sight goes on for
     /// </summary>
@@ -22,6 +24,7 @@ public class LaserSight : MonoBehaviour
     void Awake()
     {
         line = GetComponent<LineRenderer>();
+        gunBody = GetComponentInParent<Rigidbody2D>();
     }
 
 
@@ -37,7 +40,7 @@ public class LaserSight : MonoBehaviour
         line.SetPosition(0, start);
 
         //simulate a raycast in the identical way the bullets are fired, past the gun's own colliders
-        RaycastHit2D hit = Physics2D.RaycastAll(transform.position, transform.up, distance).FirstOrDefault(h => h.collider.attachedRigidbody != GetComponentInParent<Rigidbody2D>());
+        RaycastHit2D hit = Physics2D.RaycastAll(transform.position, transform.up, distance).FirstOrDefault(h => h.collider.attachedRigidbody != gunBody);
 
         //if it collides with something, set the end position of the laser sight to where it hit
         if (hit)
