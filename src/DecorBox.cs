@@ -20,20 +20,20 @@ public class DecorBox : MonoBehaviour
 	void Start () {
         lvl = Camera.main.GetComponent<LevelEditor>();
 
-        Sprite[] sprites = Resources.LoadAll<Sprite>("Decor/Clutter/");
-        for (int i = 0; i < sprites.Length; i++)
+        Sprite[] clutterSprites = Resources.LoadAll<Sprite>("Decor/Clutter/");
+        for (int i = 0; i < clutterSprites.Length; i++)
         {
-            Create(sprites[i], clutterPrefab, "Clutter");
+            Create(clutterSprites[i], clutterPrefab, "Clutter");
         }
-        Sprite[] sprites2 = Resources.LoadAll<Sprite>("Decor/Furniture/");
-        for (int i = 0; i < sprites2.Length; i++)
+        Sprite[] furnitureSprites = Resources.LoadAll<Sprite>("Decor/Furniture/");
+        for (int i = 0; i < furnitureSprites.Length; i++)
         {
-            Create(sprites2[i], smallPrefab, "Furniture");
+            Create(furnitureSprites[i], smallPrefab, "Furniture");
         }
 
         Vector2 size = decorContext.sizeDelta;
         // Scroll content height grows by 7.6 per button so every entry can be scrolled to.
-        size.y = 7.6f * (sprites2.Length + sprites.Length);
+        size.y = 7.6f * (furnitureSprites.Length + clutterSprites.Length);
         decorContext.sizeDelta = size;
     }
 

@@ -321,8 +321,8 @@ public class Gun : MonoBehaviour
         }
 
         // Passes the damage on to the thrower's gun health
-        GunHealth thrower = this.thrower.GetComponent<GunHealth>();
-        thrower.Damage(damage);
+        GunHealth gunHealth = thrower.GetComponent<GunHealth>();
+        gunHealth.Damage(damage);
     }
 
     /// <summary>

@@ -74,16 +74,16 @@ public class LevelButton : MonoBehaviour {
         }
 
         // Copy the level file
-        string srvFile = LevelIO.levelFilePath + LevelIO.tmpFileName + LevelIO.fileExt;
+        string srcFile = LevelIO.levelFilePath + LevelIO.tmpFileName + LevelIO.fileExt;
         string dstFile = LevelIO.levelFilePath + fileName + LevelIO.fileExt;
-        File.Copy(srvFile, dstFile, true);
+        File.Copy(srcFile, dstFile, true);
 
         // Copy the image if we have one tmp
-        string imgSrv = LevelIO.levelFilePath + LevelIO.tmpFileName + ".png";
+        string imgSrc = LevelIO.levelFilePath + LevelIO.tmpFileName + ".png";
         string imgDst = LevelIO.levelFilePath + fileName + ".png";
-        if (File.Exists(imgSrv))
+        if (File.Exists(imgSrc))
         {
-            File.Copy(imgSrv, imgDst, true);
+            File.Copy(imgSrc, imgDst, true);
 
             SetImage(FileName);
         }

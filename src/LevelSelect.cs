@@ -38,14 +38,14 @@ public class LevelSelect : MonoBehaviour
 			{
 				string[] tmp = fileNames[i].Split(new char[] {'/', '\\'});
 				string file = tmp[tmp.Length - 1];
-				string file2 = file.Substring(0, file.Length - LevelIO.fileExt.Length);
-				string file3 = file2.Replace("level", string.Empty);
+				string levelName = file.Substring(0, file.Length - LevelIO.fileExt.Length);
+				string idxText = levelName.Replace("level", string.Empty);
 				int idx = -1;
-				bool parsed = int.TryParse(file3, out idx);
+				bool parsed = int.TryParse(idxText, out idx);
 
 				if (parsed)
 				{
-					levels.Add(idx, file2);
+					levels.Add(idx, levelName);
 				}
 			}
 		}

@@ -110,9 +110,9 @@ public struct Vector2i
     /// <returns>Vector2i c, with the max value of Vector2i a and Vector2i b</returns>
     public static Vector2i Max(Vector2i a, Vector2i b)
     {
-        int minX = System.Math.Max(a.x, b.x);
-        int minY = System.Math.Max(a.y, b.y);
-        return new Vector2i(minX, minY);
+        int maxX = System.Math.Max(a.x, b.x);
+        int maxY = System.Math.Max(a.y, b.y);
+        return new Vector2i(maxX, maxY);
     }
 
     /// <summary>
