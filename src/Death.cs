@@ -9,7 +9,7 @@ public class Death : MonoBehaviour {
 
 	public void Die (Vector3 dir) {
 		float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
-		GameObject rem = Instantiate(remains,transform.position,Quaternion.AngleAxis(angle,Vector3.forward)) as GameObject;
+		GameObject rem = Instantiate(remains,transform.position,Quaternion.AngleAxis(angle,Vector3.forward));
 		GameObject.FindGameObjectWithTag("Game").GetComponent<GameMode>().RegisterObject(rem);
 	}
 }

@@ -39,11 +39,11 @@ public class DecorBox : MonoBehaviour
 
     private void Create(Sprite sprite, GameObject prefab, string type)
     {
-        ObjectBrush newBtn = Instantiate(buttonPrefab, decorContext.position, decorContext.rotation) as ObjectBrush;
+        ObjectBrush newBtn = Instantiate(buttonPrefab, decorContext.position, decorContext.rotation);
         newBtn.transform.parent = decorContext;
         newBtn.transform.localScale = new Vector3(1, 1, 1);
 
-        GameObject clutter = Instantiate(prefab) as GameObject;
+        GameObject clutter = Instantiate(prefab);
         clutter.transform.parent = newBtn.transform;
         // The brush object is a hidden template parented to its button, so it is never shown in
         // the scene itself.
@@ -65,7 +65,7 @@ public class DecorBox : MonoBehaviour
             editorClutter.id = Convert.ToInt32(tmp[1]);
         }
 
-        Vector2 boundSize = (Vector2)clutter.GetComponent<SpriteRenderer>().sprite.bounds.size;
+        Vector2 boundSize = clutter.GetComponent<SpriteRenderer>().sprite.bounds.size;
         BoxCollider2D col = clutter.GetComponent<BoxCollider2D>();
         col.size = boundSize;
         col.offset = new Vector2(0, 0);

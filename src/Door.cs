@@ -14,7 +14,7 @@ public class Door : Character {
 
 	public override void Die (Vector3 dir)
 	{		
-		GameObject rem = Instantiate(remains,transform.position,transform.rotation) as GameObject;
+		GameObject rem = Instantiate(remains,transform.position,transform.rotation);
 		GameObject.FindGameObjectWithTag("Game").GetComponent<GameMode>().RegisterObject(rem);
 		int n = 0;
 		float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
@@ -28,12 +28,12 @@ public class Door : Character {
 				n += 1;
 			}
 		}
-		GameObject sm = Instantiate(smoke,transform.position,transform.rotation) as GameObject;
+		GameObject sm = Instantiate(smoke,transform.position,transform.rotation);
 		GameObject.FindGameObjectWithTag("Game").GetComponent<GameMode>().RegisterObject(sm);
 		Destroy (gameObject);
 	}
 	void SpawnShard (Sprite sprite) {
-		Rigidbody2D shard = Instantiate(shardPrefab,transform.position,transform.rotation) as Rigidbody2D;
+		Rigidbody2D shard = Instantiate(shardPrefab,transform.position,transform.rotation);
 		GameObject.FindGameObjectWithTag("Game").GetComponent<GameMode>().RegisterObject(shard.gameObject);
 		// The push runs along the facing, with a magnitude picked between minForce and maxForce.
 		Vector3 force = shard.transform.right * (Random.Range(minForce,maxForce));

@@ -344,7 +344,7 @@ public class EditorIO : LevelIO
     {
         if(type == "Decor")
         {
-            Vector2 boundSize = (Vector2)obj.GetComponent<SpriteRenderer>().sprite.bounds.size;
+            Vector2 boundSize = obj.GetComponent<SpriteRenderer>().sprite.bounds.size;
             BoxCollider2D col = obj.GetComponent<BoxCollider2D>();
             col.size = boundSize;
             col.offset = new Vector2(0, 0);

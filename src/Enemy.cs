@@ -92,7 +92,7 @@ public class Enemy : Character {
 		float middle = (float)(feelers - 1) / 2;
 		// With 5 feelers and radius 0.5 the spacing is 0.25, at offsets -2..2. A CircleCollider2D
 		// is read only when feelers > 1.
-		float dist = (feelers == 1) ? 0 : (2f*col.radius) / (float)(feelers - 1);
+		float dist = (feelers == 1) ? 0 : (2f*col.radius) / (feelers - 1);
 		for (int i = 0; i < feelers; ++i) {
 			float delta = i - middle;
 			Vector3 targetpos = target.transform.position + dir * delta * dist; 

@@ -95,7 +95,7 @@ public class GunHealth : MonoBehaviour {
 
 	void Inst (GameObject obj, Vector3 dir, bool integral, int idx) {
 		// In direction of bullet with random deviation;
-		GameObject part = Instantiate(obj,gun.transform.position,gun.transform.rotation) as GameObject;
+		GameObject part = Instantiate(obj,gun.transform.position,gun.transform.rotation);
 		float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
 		// The part flies within a 45-degree cone around the bullet direction.
 		angle += Random.Range(-22.5f, 22.5f);

@@ -176,7 +176,7 @@ public class LevelLoad : LevelIO
                 XML.Tile tile = null;
                 string tileVal = string.Empty;
 
-                Vector2 idxCheck = new Vector2(x - minidx.x, z - minidx.y);
+                Vector2i idxCheck = new Vector2i(x - minidx.x, z - minidx.y);
 
                 if (floorMap.ContainsKey(new Vector2i(x, z)))
                     tile = floorMap[new Vector2i(x, z)];
@@ -188,7 +188,7 @@ public class LevelLoad : LevelIO
                 {
                     checkValue = tileVal;
                 }
-                else if (tileVal != checkValue || check[(int)idxCheck.x, (int)idxCheck.y])
+                else if (tileVal != checkValue || check[idxCheck.x, idxCheck.y])
                 {
                     if (z == startIdx.y)
                         endIdx.x = x - 1;
@@ -235,9 +235,9 @@ public class LevelLoad : LevelIO
         XML.Tile tile = floorMap[start];
         GameObject obj;
         if (tile.floor)
-            obj = Instantiate(floorPrefab, new Vector3(x, z, -0.3f), transform.rotation) as GameObject;
+            obj = Instantiate(floorPrefab, new Vector3(x, z, -0.3f), transform.rotation);
         else
-            obj = Instantiate(wallPrefab, new Vector3(x, z, -0.3f), transform.rotation) as GameObject;
+            obj = Instantiate(wallPrefab, new Vector3(x, z, -0.3f), transform.rotation);
         // The quad is stretched to cover the whole rectangle; Tiling repeats the texture once per
         // original tile.
         obj.transform.localScale = new Vector3(width, height, 0);
@@ -339,7 +339,7 @@ public class LevelLoad : LevelIO
     {
         if (type == "Decor")
         {
-            Vector2 boundSize = (Vector2)obj.GetComponent<SpriteRenderer>().sprite.bounds.size;
+            Vector2 boundSize = obj.GetComponent<SpriteRenderer>().sprite.bounds.size;
             BoxCollider2D col = obj.GetComponent<BoxCollider2D>();
             col.size = boundSize;
             col.offset = new Vector2(0, 0);

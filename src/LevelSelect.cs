@@ -79,7 +79,7 @@ public class LevelSelect : MonoBehaviour
 		float h = 450f;
 		// Content height grows by 450 per row of up to three buttons; e.g. 5 levels plus one new gives
 		// 6/3*450 = 900, and 4 buttons also take two rows.
-		h *= Mathf.Max(new float[] {Mathf.Ceil((maxIdx + offset) / factor)});
+		h *= Mathf.Ceil((maxIdx + offset) / factor);
 		content.GetComponent<RectTransform>().sizeDelta = new Vector2(content.GetComponent<RectTransform>().sizeDelta.x, h);
 	}
 

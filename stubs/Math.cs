@@ -1,6 +1,5 @@
 // Stand-in for Unity's math types (vectors, quaternion, Mathf, Rect, Color, Bounds, Ray, Random), written for this project.
 using System;
-using System.Linq;
 
 namespace UnityEngine;
 
@@ -188,8 +187,6 @@ public static class Mathf
     public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;
     public static int Max(int a, int b) => a > b ? a : b;
-    public static float Min(params float[] v) => v.Length == 0 ? 0f : v.Min();
-    public static float Max(params float[] v) => v.Length == 0 ? 0f : v.Max();
     public static float Round(float f) => MathF.Round(f);
     public static float Ceil(float f) => MathF.Ceiling(f);
     public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
