@@ -113,9 +113,7 @@ public class EditorIO : LevelIO
 
                     // Instantiated objects carry a "(Clone)" suffix; stripping it keeps the saved
                     // name usable as a resource path on load.
-                    string testName = obj.name.Replace("(Clone)", string.Empty);
-
-                    o.name = testName;
+                    o.name = obj.name.Replace("(Clone)", string.Empty);
                     o.type = editorObj.subtype;
                     o.id = editorObj.id;
 

@@ -115,9 +115,7 @@ public class Enemy : Character {
 		pistolShot.Play();
 		Vector3 diff = player.transform.position - transform.position;
 		player.GetComponent<Character>().Die(diff.normalized);
-
-		Vector3 diff2 = player.transform.position - transform.position;
-		float angle =  Mathf.Atan2(diff2.y,diff2.x)* Mathf.Rad2Deg;
+		float angle =  Mathf.Atan2(diff.y,diff.x)* Mathf.Rad2Deg;
 		// Turns to face the player after the shot.
 		transform.rotation = Quaternion.AngleAxis(angle,Vector3.forward);
 	}

@@ -122,9 +122,7 @@ public class LevelEditor : MonoBehaviour
 		{
 			if (pos.x < size.x)
 			{
-				float x = pos.x;
-				x = x / tileSize.x;
-				ret.x = (int)x;
+				ret.x = (int)(pos.x / tileSize.x);
 			}
 			else
 				ret.x = int.MaxValue;
@@ -133,9 +131,7 @@ public class LevelEditor : MonoBehaviour
 		{
 			if (pos.y < size.y)
 			{
-				float y = pos.y;
-				y = y / tileSize.y;
-				ret.y = (int)y;
+				ret.y = (int)(pos.y / tileSize.y);
 			}
 			else
 				ret.y = int.MaxValue;

@@ -10,10 +10,8 @@ public class LoadButton : MonoBehaviour
 	/// </summary>
 	public void Load()
 	{
-		string file = "tmp";
-
 		EditorIO saver = Camera.main.GetComponentInChildren<EditorIO>();
-		LevelIO.tmpFileName = file;
+		LevelIO.tmpFileName = "tmp";
 		saver.Save();
 		
 		SceneManager.LoadScene("EditorLevelLoad");

@@ -88,9 +88,8 @@ public class ObjectTool : EditorTool
 			// Holding Control snaps to half-tile steps; e.g. with 0.5 tiles, x = 0.3 becomes 0.25.
 			if (Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl))
 			{
-				Vector2 posV = new Vector2(pos.x, pos.y);
-				float x = Mathf.Round(2f * posV.x / lvl.tileSize.x);
-				float y = Mathf.Round(2f * posV.y / lvl.tileSize.y);
+				float x = Mathf.Round(2f * pos.x / lvl.tileSize.x);
+				float y = Mathf.Round(2f * pos.y / lvl.tileSize.y);
 				pos.x = .5f * x * lvl.tileSize.x;
 				pos.y = .5f * y * lvl.tileSize.y;
 			}

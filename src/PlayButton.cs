@@ -10,12 +10,10 @@ public class PlayButton : MonoBehaviour
 	/// </summary>
 	public void Play()
 	{
-		string file = "tmp";
-
 		LevelLoad.loadTo = Camera.main.GetComponent<LevelEditor>().CurrFloor;
 
 		EditorIO saver = Camera.main.GetComponentInChildren<EditorIO>();
-		LevelIO.tmpFileName = file;
+		LevelIO.tmpFileName = "tmp";
 		saver.Save();
 
 		SceneManager.LoadScene("LevelPlay");
