@@ -3,13 +3,11 @@ using UnityEngine;
 using System.Linq;
 
 /// <summary>
+/// Gun stats for the gun, such as stored parts, bullet prefab, and barrel end.
 /// coolDown is in seconds and also delays the first shot after spawn. deflectionAngle is in degrees
 /// from the gun's up axis.
 /// </summary>
 [System.Serializable]
-/// <summary>
-/// Gun stats for the gun, such as stored parts, bullet prefab, and barrel end.
-/// </summary>
 public class GunStats
 {
     /// <summary>
@@ -29,15 +27,13 @@ public class GunStats
     public float deflectionAngle = 20f;
 }
 
-[System.Serializable]
 /// <summary>
 /// Gun stats about its movement. 
+/// bounces is how many collisions happen at full speed before speed and spin start to decay.
 /// </summary>
+[System.Serializable]
 public class GunMovement
 {
-    /// <summary>
-    /// bounces is how many collisions happen at full speed before speed and spin start to decay.
-    /// </summary>
     public float speed = 8f;
     public float minKillVelocity = 1f;
     public float spinSpeed = 125f;
@@ -46,10 +42,10 @@ public class GunMovement
     public int bounces = 2;
 }
 
-[RequireComponent(typeof(Rigidbody2D))]
 /// <summary>
 /// The gun class, implements the functionality of the gun, such as damage and healing
 /// </summary>
+[RequireComponent(typeof(Rigidbody2D))]
 public class Gun : MonoBehaviour
 {
     // Gun stats of the gun

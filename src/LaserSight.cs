@@ -3,13 +3,11 @@ using System.Linq;
 
 
 /// <summary>
+/// Determines the laser sight in the gun for the player, when it's drawn.
 /// Draws a line from the gun along its up axis for up to distance units, cut short at the first
 /// raycast hit past the gun itself.
 /// </summary>
 [RequireComponent(typeof(LineRenderer))]
-/// <summary>
-/// Determines the laser sight in the gun for the player, when it's drawn.
-/// </summary>
 public class LaserSight : MonoBehaviour
 {
     private LineRenderer line;

@@ -59,7 +59,6 @@ public class LevelEditor : MonoBehaviour
 			}
 		}
 	}
-	[HideInInspector]
 	public EditorTile[,] Tiles
 	{
 		get { return floors[CurrFloor].tiles; }
@@ -69,7 +68,6 @@ public class LevelEditor : MonoBehaviour
 		get { return floors[CurrFloor].objects; }
 	}
 
-	[HideInInspector]
 	public void Awake()
 	{
 		// Reapplies the static floor index so parent visibility matches it on scene start.
