@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using S = GunHealth.PartStatus;
 
-/// <summary>The play scene's jobs (17-28) and the rules they rest on, on small written levels.</summary>
+/// <summary>The play scene and the rules it rests on, on small written levels.</summary>
 public class PlayTests : HostTest
 {
     void Play(XML.Tile[] tiles, params XML.ObjectKeyPair[] g)
@@ -54,7 +54,7 @@ public class PlayTests : HostTest
 
     static DamageInfo Hit(Vector3 dir) { return new DamageInfo(DamageInfo.Type.Ranged, null, dir); }
 
-    // 17 + LevelLoad's merging: a different name or a gap splits a row; a row that breaks ends the
+    // LevelLoad's merging: a different name or a gap splits a row; a row that breaks ends the
     // rectangle at the row before.
     [Fact]
     public void PlayBuildsTheChosenFloorWithMergedTiles()
@@ -99,7 +99,6 @@ public class PlayTests : HostTest
         Assert.Equal(2, Get<EditorPlayMode>("Game").maxIdx);
     }
 
-    // 18
     [Fact]
     public void PlayerMovesAimsThrowsAndPicksUpTheGun()
     {
@@ -119,7 +118,6 @@ public class PlayTests : HostTest
         Assert.Null(Find("Gun(Clone)"));
     }
 
-    // 19
     [Fact]
     public void FlyingGunSpinsSlowsAfterBouncesFiresAndShowsItsLaser()
     {
@@ -154,7 +152,6 @@ public class PlayTests : HostTest
         Assert.Equal(0, g.CurrentMag);
     }
 
-    // 20
     [Theory, InlineData(1f), InlineData(100f)]
     public void GunKillsACharacterOnlyWhenFastEnough(float minKillVelocity)
     {
@@ -170,7 +167,6 @@ public class PlayTests : HostTest
         Assert.Equal(!dead, g.GetComponent<Rigidbody2D>().velocity.magnitude > 7.99f);
     }
 
-    // 21
     [Fact]
     public void BulletKillsACharacterAndLeavesSmoke()
     {
@@ -189,7 +185,7 @@ public class PlayTests : HostTest
         Assert.Equal(new[] { .5f, 2.5f, 3.75f }, new[] { ps.startSize, ps.startSpeed, ps.startLifetime });
     }
 
-    // 22 + GunHealth's order of damage and its pickup rules
+    // GunHealth's order of damage and its pickup rules
     [Fact]
     public void GunHealthLosesPartsInOrderAndGetsThemBack()
     {
@@ -229,7 +225,7 @@ public class PlayTests : HostTest
         Assert.Equal(S.Installed, h.parts[1]);
     }
 
-    // 23 + 28's death effect
+    // With the death effect
     [Fact]
     public void EnemyLocksOnTheGunThenShootsThePlayerOnSight()
     {
@@ -248,7 +244,7 @@ public class PlayTests : HostTest
         Assert.Equal(Mathf.Atan2(r.y, r.x) * Mathf.Rad2Deg, Z(Find("Remains(Clone)").transform), 1);
     }
 
-    // 24, with TurnRight (flip) true as the editor places it
+    // With TurnRight (flip) true as the editor places it
     [Fact]
     public void PacerLooksBothWaysAtAWallAndTurnsBack()
     {
@@ -269,7 +265,6 @@ public class PlayTests : HostTest
         Assert.True(p.position.x < x - .5f);
     }
 
-    // 25
     [Theory, InlineData(true), InlineData(false)]
     public void PatrollerTurnsAQuarterToItsSideAtAWall(bool turnRight)
     {
@@ -283,7 +278,7 @@ public class PlayTests : HostTest
         Assert.True((p.position.y - y) * side > .8f);
     }
 
-    // 26 + Shield.Protected in front and behind
+    // Shield.Protected in front and behind
     [Fact]
     public void DeflectorSendsFrontHitsBackAndDiesFromBehind()
     {
@@ -301,7 +296,6 @@ public class PlayTests : HostTest
         Assert.Null(Find("Deflector"));
     }
 
-    // 27
     [Fact]
     public void DoorHitByTheGunBreaksIntoRemainsShardsAndSmoke()
     {
@@ -316,7 +310,6 @@ public class PlayTests : HostTest
         Assert.All(shards, s => Assert.StartsWith("shard_", s.GetComponent<SpriteRenderer>().sprite.name));
     }
 
-    // 28: in the editor
     [Fact]
     public void EditorStripsAPlacedEnemyOfPhysicsAndDeath()
     {
