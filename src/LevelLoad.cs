@@ -148,11 +148,11 @@ public class LevelLoad : LevelIO
                 if (floorMap.ContainsKey(currIdx) && !check[idxCheck.x, idxCheck.y])
                 {
                     // Get the rect
-                    Vector2i rect = GetRect(currIdx, check);
+                    Vector2i endIdx = GetRect(currIdx, check);
                     // Set the check, all tiles inside rect are checked
-                    Dirty(check, currIdx, rect);
+                    Dirty(check, currIdx, endIdx);
                     // Set the tile
-                    Set(currIdx, rect);
+                    Set(currIdx, endIdx);
                 }
             }
         }
