@@ -218,7 +218,6 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers) { lr = lr * Quaternion.Euler(eulers); }
         public void Rotate(Vector3 axis, float angle) { lr = lr * Quaternion.AngleAxis(angle, axis); }
 
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
     }

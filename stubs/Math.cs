@@ -203,20 +203,12 @@ public struct Rect
     public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) =>
         new(xmin, ymin, xmax - xmin, ymax - ymin);
 
-    // Setting a min edge keeps the opposite edge fixed; setting a max edge keeps the min fixed.
+    // Setting a min edge keeps the opposite edge fixed.
     public float xMin { get => x; set { float r = x + width; x = value; width = r - value; } }
     public float yMin { get => y; set { float t = y + height; y = value; height = t - value; } }
-    public float xMax { get => x + width; set => width = value - x; }
-    public float yMax { get => y + height; set => height = value - y; }
 
-    public Vector2 size { get => new(width, height); set { width = value.x; height = value.y; } }
-    public Vector2 center
-    {
-        get => new(x + width * 0.5f, y + height * 0.5f);
-        set { x = value.x - width * 0.5f; y = value.y - height * 0.5f; }
-    }
-    public Vector2 min { get => new(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
-    public Vector2 max { get => new(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
+    public Vector2 size => new(width, height);
+    public Vector2 center => new(x + width * 0.5f, y + height * 0.5f);
 
 
 }
@@ -249,7 +241,7 @@ public struct Bounds
 
     public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-    public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
+    public Vector3 size => extents * 2f;
 }
 
 public struct Ray

@@ -117,8 +117,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        [NonSerialized] public readonly List<string> triggers = new List<string>();
-        public void SetTrigger(string name) { triggers.Add(name); }
+        public void SetTrigger(string name) { }
     }
 
     public class ParticleSystem : Component
