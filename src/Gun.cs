@@ -218,7 +218,7 @@ public class Gun : MonoBehaviour
                 {
                     // A target counts as visible if the ray hits nothing or its first hit past the
                     // gun's own colliders, which the ray starts in, is the target itself.
-                    RaycastHit2D hit = Physics2D.RaycastAll(transform.position, diffPos, diffPos.magnitude).FirstOrDefault(h => h.collider.gameObject != gameObject);
+                    RaycastHit2D hit = Physics2D.RaycastAll(transform.position, diffPos, diffPos.magnitude).FirstOrDefault(h => h.collider.attachedRigidbody != rigidbody2d);
                     // If nothing was hit, or the hit object
                     // is the enemy, then the enemy is in clear sight
                     if (!hit || hit.collider.gameObject == c)
