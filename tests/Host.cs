@@ -69,8 +69,12 @@ public abstract class HostTest : IDisposable
     /// <summary>Writes a level file as the editor saves it: tiles (x, y, name, isFloor) and objects.</summary>
     protected string WriteLevel(string name, XML.Tile[] tiles, params XML.ObjectKeyPair[] objects)
     {
-        XML.Level level = new XML.Level { width = 20, height = 20, tileWidth = 0.5f, tileHeight = 0.5f,
-            floors = new[] { new XML.Floor { tiles = tiles, objects = objects } } };
+        return WriteLevel(name, new XML.Level { width = 20, height = 20, tileWidth = 0.5f, tileHeight = 0.5f,
+            floors = new[] { new XML.Floor { tiles = tiles, objects = objects } } });
+    }
+
+    protected string WriteLevel(string name, XML.Level level)
+    {
         using (FileStream f = new FileStream(dir + name + LevelIO.fileExt, FileMode.Create))
             new System.Xml.Serialization.XmlSerializer(typeof(XML.Level)).Serialize(f, level);
         return name;

@@ -66,9 +66,7 @@ public class PlayTests : HostTest
         XML.Level level = new XML.Level { tileWidth = .5f, tileHeight = .5f, floors = new[] {
             new XML.Floor { tiles = new[] { Tile(0, 0, "carpet") }, objects = new XML.ObjectKeyPair[0] },
             new XML.Floor { tiles = tiles, objects = new[] { E(("Player", 3, 4, 0)), decor, Group("Door", ("Door", 1, 3, 90)) } } } };
-        using (FileStream f = File.Create(dir + "m" + LevelIO.fileExt))
-            new System.Xml.Serialization.XmlSerializer(typeof(XML.Level)).Serialize(f, level);
-        LevelIO.fileName = "m";
+        LevelIO.fileName = WriteLevel("m", level);
         LevelLoad.loadTo = 1;
         Load("LevelPlay");
 
