@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
@@ -13,7 +12,6 @@ using Xunit;
 public class EditorTests : HostTest
 {
     static LevelEditor Lvl => Camera.main.GetComponent<LevelEditor>();
-    static string Scene => SceneManager.GetActiveScene().name;
     static string T(int x, int y) => Lvl.TileAt(new Vector2i(x, y)).ShownTexture()?.name;
     static string Tex(int f, int x, int y) => Lvl.floors[f].tiles[x, y]?.ShownTexture()?.name;
 
@@ -25,12 +23,6 @@ public class EditorTests : HostTest
     static string Active(params string[] names) => string.Join(" ", names.Where(n => Find(n).activeSelf));
 
     static void Near(GameObject o, float x, float y) => Assert.True(((Vector2)o.transform.position - new Vector2(x, y)).magnitude < 1e-3f, o.transform.position.ToString());
-
-    static void Click(float x, float y)
-    {
-        MouseAt(x, y);
-        Run("press 0", "frames 1", "release 0", "frames 1");
-    }
 
     /// <summary>Presses on the first tile, moves over the next ones a frame each, and lets go on the last.</summary>
     static void DragT(params int[] t)

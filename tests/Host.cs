@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -44,6 +45,8 @@ public abstract class HostTest : IDisposable
         foreach (string line in lines) Program.Run(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
     }
 
+    protected static string Scene => SceneManager.GetActiveScene().name;
+
     protected static GameObject Find(string name) { return Engine.Objects.FirstOrDefault(o => o.name == name); }
 
     protected static GameObject[] FindAll(string name) { return Engine.Objects.Where(o => o.name == name).ToArray(); }
@@ -55,6 +58,13 @@ public abstract class HostTest : IDisposable
         float w = cam.rect.width * Screen.width, h = cam.rect.height * Screen.height, size = cam.orthographicSize;
         Vector3 c = cam.transform.position;
         Input.mousePosition = new Vector3(cam.rect.x * Screen.width + ((x - c.x) / (size * w / h) + 1) / 2 * w, ((y - c.y) / size + 1) / 2 * h, 0);
+    }
+
+    /// <summary>Clicks the left button at a world point.</summary>
+    protected static void Click(float x, float y)
+    {
+        MouseAt(x, y);
+        Run("press 0", "frames 1", "release 0", "frames 1");
     }
 
     /// <summary>Presses the left button at one world point, drags to another and lets go.</summary>

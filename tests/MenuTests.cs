@@ -2,14 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 public class MenuTests : HostTest
 {
-    static string Scene() { return SceneManager.GetActiveScene().name; }
-
     static LevelButton[] Buttons()
     {
         return Find("Content").GetComponentsInChildren<LevelButton>();
@@ -61,14 +58,14 @@ public class MenuTests : HostTest
         PlayLevel("level2");
         Load("MainMenu");
         Run("click LevelButton(Clone) Play", "frames 2");
-        Assert.Equal("MainMenu", Scene());
+        Assert.Equal("MainMenu", Scene);
         Run("click LevelButton(Clone)#2 Play", "frames 2");
-        Assert.Equal("LevelPlay", Scene());
+        Assert.Equal("LevelPlay", Scene);
         Assert.Equal("level2", LevelIO.fileName);
         Assert.NotNull(Find("Player"));
         Assert.NotEmpty(Find("Floor 0").GetComponentsInChildren<TileInit>());
         Run("click Back Load", "frames 1");
-        Assert.Equal("MainMenu", Scene());
+        Assert.Equal("MainMenu", Scene);
     }
 
     [Theory]
@@ -158,6 +155,6 @@ public class MenuTests : HostTest
         Load("EditorLevelLoad");
         LevelIO.tmpFileName = tmp;
         Run("click Back Load", "frames 1");
-        Assert.Equal(scene, Scene());
+        Assert.Equal(scene, Scene);
     }
 }

@@ -38,8 +38,7 @@ public class PlayTests : HostTest
     /// <summary>The player aims at a world point and throws; the gun has started.</summary>
     static Gun Throw(float x, float y)
     {
-        MouseAt(x, y);
-        Run("press 0", "frames 1", "release 0", "frames 1");
+        Click(x, y);
         return Get<Gun>("Gun(Clone)");
     }
 
